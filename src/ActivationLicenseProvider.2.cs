@@ -21,53 +21,53 @@ namespace Licensing
         /// </summary>
         internal class StringTable
         {
-            internal static string LookupKey01=global::StringTable.StringDecoder.IcYYxTOsU(41418);
-            internal static string LookupKey02=global::StringTable.StringDecoder.IcYYxTOsU(41468);
-            internal static string LookupKey03=global::StringTable.StringDecoder.IcYYxTOsU(41484);
-            internal static string LookupKey04=global::StringTable.StringDecoder.IcYYxTOsU(41522);
-            internal static string LookupKey05=global::StringTable.StringDecoder.IcYYxTOsU(41554);
-            internal static string LookupKey06=global::StringTable.StringDecoder.IcYYxTOsU(41592);
-            internal static string LookupKey07=global::StringTable.StringDecoder.IcYYxTOsU(41634);
-            internal static string LookupKey08=global::StringTable.StringDecoder.IcYYxTOsU(41676);
-            internal static string LookupKey09=global::StringTable.StringDecoder.IcYYxTOsU(41714);
-            internal static string LookupKey10=global::StringTable.StringDecoder.IcYYxTOsU(41752);
-            internal static string LookupKey11=global::StringTable.StringDecoder.IcYYxTOsU(41798);
-            internal static string LookupKey12=global::StringTable.StringDecoder.IcYYxTOsU(41832);
-            internal static string LookupKey13=global::StringTable.StringDecoder.IcYYxTOsU(41894);
-            internal static string LookupKey14=global::StringTable.StringDecoder.IcYYxTOsU(41926);
-            internal static string LookupKey15=global::StringTable.StringDecoder.IcYYxTOsU(41952);
-            internal static string LookupKey16=global::StringTable.StringDecoder.IcYYxTOsU(41982);
-            internal static string LookupKey17=global::StringTable.StringDecoder.IcYYxTOsU(42006);
-            internal static string LookupKey18=global::StringTable.StringDecoder.IcYYxTOsU(42044);
-            internal static string LookupKey19=global::StringTable.StringDecoder.IcYYxTOsU(42076);
-            internal static string LookupKey20=global::StringTable.StringDecoder.IcYYxTOsU(42118);
-            internal static string LookupKey21=global::StringTable.StringDecoder.IcYYxTOsU(42154);
-            internal static string LookupKey22=global::StringTable.StringDecoder.IcYYxTOsU(42192);
-            internal static string LookupKey23=global::StringTable.StringDecoder.IcYYxTOsU(42226);
-            internal static string LookupKey24=global::StringTable.StringDecoder.IcYYxTOsU(42262);
+            internal static string LookupKey01=global::StringTable.StringDecoder.Decode(41418);
+            internal static string LookupKey02=global::StringTable.StringDecoder.Decode(41468);
+            internal static string LookupKey03=global::StringTable.StringDecoder.Decode(41484);
+            internal static string LookupKey04=global::StringTable.StringDecoder.Decode(41522);
+            internal static string LookupKey05=global::StringTable.StringDecoder.Decode(41554);
+            internal static string LookupKey06=global::StringTable.StringDecoder.Decode(41592);
+            internal static string LookupKey07=global::StringTable.StringDecoder.Decode(41634);
+            internal static string LookupKey08=global::StringTable.StringDecoder.Decode(41676);
+            internal static string LookupKey09=global::StringTable.StringDecoder.Decode(41714);
+            internal static string LookupKey10=global::StringTable.StringDecoder.Decode(41752);
+            internal static string LookupKey11=global::StringTable.StringDecoder.Decode(41798);
+            internal static string LookupKey12=global::StringTable.StringDecoder.Decode(41832);
+            internal static string LookupKey13=global::StringTable.StringDecoder.Decode(41894);
+            internal static string LookupKey14=global::StringTable.StringDecoder.Decode(41926);
+            internal static string LookupKey15=global::StringTable.StringDecoder.Decode(41952);
+            internal static string LookupKey16=global::StringTable.StringDecoder.Decode(41982);
+            internal static string LookupKey17=global::StringTable.StringDecoder.Decode(42006);
+            internal static string LookupKey18=global::StringTable.StringDecoder.Decode(42044);
+            internal static string LookupKey19=global::StringTable.StringDecoder.Decode(42076);
+            internal static string LookupKey20=global::StringTable.StringDecoder.Decode(42118);
+            internal static string LookupKey21=global::StringTable.StringDecoder.Decode(42154);
+            internal static string LookupKey22=global::StringTable.StringDecoder.Decode(42192);
+            internal static string LookupKey23=global::StringTable.StringDecoder.Decode(42226);
+            internal static string LookupKey24=global::StringTable.StringDecoder.Decode(42262);
             /// <summary>
             /// These eight are the names TryDecryptLicense matches. If two decode to the same text,
             /// only the earlier branch there ever fires.
             /// </summary>
-            internal static string LicensedSeatsKey=global::StringTable.StringDecoder.IcYYxTOsU(42290);
-            internal static string UsageCountKey=global::StringTable.StringDecoder.IcYYxTOsU(42296);
-            internal static string RevisionKey=global::StringTable.StringDecoder.IcYYxTOsU(42302);
-            internal static string GraceDaysKey=global::StringTable.StringDecoder.IcYYxTOsU(42308);
-            internal static string ChecksumKey=global::StringTable.StringDecoder.IcYYxTOsU(42314);
-            internal static string ValidFromKey=global::StringTable.StringDecoder.IcYYxTOsU(42320);
-            internal static string ValidUntilKey=global::StringTable.StringDecoder.IcYYxTOsU(42326);
-            internal static string DisplayLabelKey=global::StringTable.StringDecoder.IcYYxTOsU(42332);
-            internal static string LookupKey33=global::StringTable.StringDecoder.IcYYxTOsU(42338);
-            internal static string LookupKey34=global::StringTable.StringDecoder.IcYYxTOsU(42346);
+            internal static string LicensedSeatsKey=global::StringTable.StringDecoder.Decode(42290);
+            internal static string UsageCountKey=global::StringTable.StringDecoder.Decode(42296);
+            internal static string RevisionKey=global::StringTable.StringDecoder.Decode(42302);
+            internal static string GraceDaysKey=global::StringTable.StringDecoder.Decode(42308);
+            internal static string ChecksumKey=global::StringTable.StringDecoder.Decode(42314);
+            internal static string ValidFromKey=global::StringTable.StringDecoder.Decode(42320);
+            internal static string ValidUntilKey=global::StringTable.StringDecoder.Decode(42326);
+            internal static string DisplayLabelKey=global::StringTable.StringDecoder.Decode(42332);
+            internal static string LookupKey33=global::StringTable.StringDecoder.Decode(42338);
+            internal static string LookupKey34=global::StringTable.StringDecoder.Decode(42346);
         }
         /// <summary>
         /// Each session wrapper casts to g.IHostSession; any other object throws
         /// InvalidCastException.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void ApplyRecord(object session, d.RecordData record){((g.IHostSession)session).Gcg86RQD7(record);}
+        internal static void ApplyRecord(object session, RecordData record){((g.IHostSession)session).Gcg86RQD7(record);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void ReplaceRecord(object session, d.RecordData record){((g.IHostSession)session).xnIycx5rq(record);}
+        internal static void ReplaceRecord(object session, RecordData record){((g.IHostSession)session).xnIycx5rq(record);}
         /// <summary>
         /// The indexer adds or replaces. AddSortedItem instead throws on a duplicate key.
         /// </summary>
@@ -138,7 +138,7 @@ namespace Licensing
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int GetListCount(object list){return ((ArrayList)list).Count;}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetPrimaryValue(){return vl7v8TI5O();}
+        internal static object GetPrimaryValue(){return HostContext.Current();}
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetBaseDirectory(object domain){return ((AppDomain)domain).BaseDirectory;}
         /// <summary>
@@ -180,9 +180,9 @@ namespace Licensing
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static DateTime GetNow(){return DateTime.Now;}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static DHjXHS47rBbW4CfGXv.HostInfo GetHostInfo(object session){return ((g.IHostSession)session).mpHHxeFBT();}
+        internal static HostInfo GetHostInfo(object session){return ((g.IHostSession)session).mpHHxeFBT();}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static d.RecordData GetHostPayload(object session){return ((g.IHostSession)session).ZySNqbEhI();}
+        internal static RecordData GetHostPayload(object session){return ((g.IHostSession)session).ZySNqbEhI();}
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetHostFlagA(object session, bool value){((g.IHostSession)session).XDTNusUJmo(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]

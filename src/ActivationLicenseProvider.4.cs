@@ -35,6 +35,8 @@ namespace Licensing
 			}
 		}
 
+		internal delegate void ActivateCompletedEventHandler(object sender, ActivateCompletedEventArgs e);
+
 		private class ExpiryCheckHandler
 		{
 			internal Timer checkTimer;
@@ -169,7 +171,7 @@ namespace Licensing
 						try
 						{
 							registryRoot = ActivationLicenseProvider.StringTable.LookupKey01;
-							subKeyName = ActivationLicenseProvider.LicenseOwner + StringDecoder.GetString(47128);
+							subKeyName = ActivationLicenseProvider.LicenseOwner + StringDecoder.Decode(47128);
 							hive = Registry.CurrentUser;
 							if (ActivationLicenseProvider.UseLocalMachine())
 							{
@@ -193,7 +195,7 @@ namespace Licensing
 							key = hive.OpenSubKey(registryRoot + subKeyName, true);
 							if (key != null)
 							{
-								key.SetValue(StringDecoder.GetString(47134), licenseData.Encrypt(keyBytes, ivBytes));
+								key.SetValue(StringDecoder.Decode(47134), licenseData.Encrypt(keyBytes, ivBytes));
 								key.Close();
 							}
 						}
@@ -339,7 +341,7 @@ namespace Licensing
 						try
 						{
 							registryRoot = ActivationLicenseProvider.StringTable.LookupKey01;
-							subKeyName = ActivationLicenseProvider.LicenseOwner + StringDecoder.GetString(47140);
+							subKeyName = ActivationLicenseProvider.LicenseOwner + StringDecoder.Decode(47140);
 							hive = Registry.CurrentUser;
 							if (ActivationLicenseProvider.UseLocalMachine())
 							{
@@ -363,7 +365,7 @@ namespace Licensing
 							key = hive.OpenSubKey(registryRoot + subKeyName, true);
 							if (key != null)
 							{
-								key.SetValue(StringDecoder.GetString(47146), licenseData.Encrypt(keyBytes, ivBytes));
+								key.SetValue(StringDecoder.Decode(47146), licenseData.Encrypt(keyBytes, ivBytes));
 								key.Close();
 							}
 						}
@@ -502,7 +504,7 @@ namespace Licensing
 					try
 					{
 						registryRoot = ActivationLicenseProvider.StringTable.LookupKey01;
-						subKeyName = ActivationLicenseProvider.LicenseOwner + StringDecoder.GetString(47152);
+						subKeyName = ActivationLicenseProvider.LicenseOwner + StringDecoder.Decode(47152);
 						hive = Registry.CurrentUser;
 						if (ActivationLicenseProvider.UseLocalMachine())
 						{
@@ -526,7 +528,7 @@ namespace Licensing
 						key = hive.OpenSubKey(registryRoot + subKeyName, true);
 						if (key != null)
 						{
-							key.SetValue(StringDecoder.GetString(47158), licenseData.Encrypt(keyBytes, ivBytes));
+							key.SetValue(StringDecoder.Decode(47158), licenseData.Encrypt(keyBytes, ivBytes));
 							key.Close();
 						}
 					}
@@ -706,6 +708,48 @@ namespace Licensing
 			public LicenseRsaProvider(int keySize)
 			{
 				keySizeBits = keySize / 8;
+			}
+
+			public override void ImportParameters(RSAParameters parameters)
+			{
+				Modulus = new KeyPart(parameters.Modulus);
+				PublicExponent = new KeyPart(parameters.Exponent);
+				PrivateExponent = new KeyPart(parameters.D);
+				Prime1 = new KeyPart(parameters.P);
+				Prime2 = new KeyPart(parameters.Q);
+				Exponent1 = new KeyPart(parameters.DP);
+				Exponent2 = new KeyPart(parameters.DQ);
+				Coefficient = new KeyPart(parameters.InverseQ);
+			}
+
+			public override RSAParameters ExportParameters(bool includePrivateParameters)
+			{
+				RSAParameters parameters = new RSAParameters();
+				parameters.Modulus = Modulus.Bytes;
+				parameters.Exponent = PublicExponent.Bytes;
+				if (includePrivateParameters)
+				{
+					parameters.D = PrivateExponent.Bytes;
+					parameters.P = Prime1.Bytes;
+					parameters.Q = Prime2.Bytes;
+					parameters.DP = Exponent1.Bytes;
+					parameters.DQ = Exponent2.Bytes;
+					parameters.InverseQ = Coefficient.Bytes;
+				}
+				return parameters;
+			}
+
+			/// <summary>
+			/// One number of the key, as the bytes that RSAParameters holds.
+			/// </summary>
+			internal class KeyPart
+			{
+				internal byte[] Bytes;
+
+				public KeyPart(byte[] bytes)
+				{
+					Bytes = bytes;
+				}
 			}
 		}
 	}

@@ -1,5 +1,12 @@
 using System;
+using System.ComponentModel;
+using System.IO;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Security.Principal;
+using System.Text;
+using System.Threading;
 
 namespace Licensing
 {
@@ -181,5 +188,167 @@ namespace Licensing
         private static string ServerResponse;
 
         private static bool IsServerChecked;
+
+        static ActivationLicenseProvider()
+        {
+            SyncRoot = new object();
+            LoadLock = new object();
+            ValueTable = new System.Collections.SortedList();
+            LicenseFilePath = StringTable.LookupKey04;
+            LicenseOwner = StringTable.LookupKey05;
+            KeyData = SHA256.Create().ComputeHash(Encoding.Unicode.GetBytes(StringTable.LookupKey06));
+            InitVector = MD5.Create().ComputeHash(Encoding.Unicode.GetBytes(StringTable.LookupKey07));
+        }
+
+        /// <summary>
+        /// Checks the signed settings embedded in the licensed assembly, then starts the
+        /// evaluation locks once for the process.
+        /// </summary>
+        public override License GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions)
+        {
+            lock (LoadLock)
+            {
+                if (IsLicenseChecked)
+                {
+                    return new ProviderLicense(instance, LicenseKey1);
+                }
+                LicenseSettings settings = new LicenseSettings();
+                Stream stream = type.Assembly.GetManifestResourceStream(StringTable.LookupKey02);
+                if (stream != null)
+                {
+                    MemoryStream content = new MemoryStream();
+                    stream.CopyTo(content);
+                    stream.Close();
+                    if (settings.VerifySignature(content.ToArray()) && settings.ParsePayload(content.ToArray()))
+                    {
+                        return StartLocks(settings, type, instance);
+                    }
+                }
+                if (allowExceptions)
+                {
+                    throw new LicenseException(type, instance, settings.ErrorMessage);
+                }
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Runs behind the licence check: loads the usage record and starts the locks that the
+        /// settings turn on.
+        /// </summary>
+        private static License StartLocks(LicenseSettings settings, Type type, object instance)
+        {
+            LicenseData licenseData = LoadLicenseData(type.Assembly);
+            HostContext.Current().SetUsedDays(licenseData.Revision);
+            HostContext.Current().SetRunCount(licenseData.MinorVersion);
+            DayUsageTracker dayTracker = new DayUsageTracker(settings, licenseData, type, KeyData, InitVector);
+            DateUsageTracker dateTracker = new DateUsageTracker(settings, licenseData, type, KeyData, InitVector);
+            RunCountTracker runTracker = new RunCountTracker(settings, licenseData, type, KeyData, InitVector);
+            ExpiryCheckHandler expiryHandler = new ExpiryCheckHandler(settings, type.Assembly);
+            dayTracker.DateTracker = dateTracker;
+            dateTracker.DayTracker = dayTracker;
+            int dateLocks = 0;
+            if (settings.AllowReactivation)
+            {
+                dateLocks++;
+            }
+            if (settings.ShowExpiry)
+            {
+                dateLocks++;
+            }
+            dayTracker.TargetDays = dateLocks;
+            dateTracker.TargetCount = dateLocks;
+            lock (SyncRoot)
+            {
+                if (settings.AllowReactivation)
+                {
+                    dayTracker.usageTimer = new Timer(dayTracker.CheckDayUsage, null, 0, 60000);
+                }
+                if (settings.ShowExpiry)
+                {
+                    dateTracker.UsageTimer = new Timer(dateTracker.CheckDateUsage, null, 0, 60000);
+                }
+                if (settings.UseProxy)
+                {
+                    runTracker.runTimer = new Timer(runTracker.CheckRunUsage, null, 0, Timeout.Infinite);
+                }
+                if (settings.CacheResult)
+                {
+                    expiryHandler.checkTimer = new Timer(expiryHandler.RunCheck, null, settings.PollInterval * 60000, Timeout.Infinite);
+                }
+            }
+            SetSortedItem(ValueTable, type.Assembly.FullName, new object[] { dayTracker, dateTracker, runTracker, expiryHandler });
+            LicenseKey1 = settings.ProductName;
+            IsLicenseChecked = true;
+            return new ProviderLicense(instance, LicenseKey1);
+        }
+
+        /// <summary>
+        /// The record beside the licensed assembly, else the CommonApplicationData copy, else a
+        /// new one.
+        /// </summary>
+        private static LicenseData LoadLicenseData(Assembly assembly)
+        {
+            LicenseData licenseData;
+            string path;
+            for (int i = 0; i < 2; i++)
+            {
+                licenseData = new LicenseData();
+                try
+                {
+                    path = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + StringTable.LookupKey03 + LicenseFilePath;
+                    if (i == 0)
+                    {
+                        path = Path.Combine(Path.GetDirectoryName(global::StringTable.StringDecoder.GetLocation(assembly)), LicenseFilePath);
+                    }
+                    if (File.Exists(path) && licenseData.TryDecryptLicense(Encoding.Unicode.GetString(File.ReadAllBytes(path)), KeyData, InitVector))
+                    {
+                        return licenseData;
+                    }
+                }
+                catch
+                {
+                }
+            }
+            return new LicenseData();
+        }
+
+        /// <summary>
+        /// Writes the record in the bytes of the CommonApplicationData copy: UTF-16, no BOM.
+        /// </summary>
+        internal static void SaveLicenseFile(string directory, string fileName, string text)
+        {
+            File.WriteAllBytes(Path.Combine(directory, fileName), Encoding.Unicode.GetBytes(text));
+        }
+
+        internal static void ShowMessage(string text)
+        {
+            System.Windows.Forms.MessageBox.Show(text);
+        }
+
+        /// <summary>
+        /// True when the process runs as an administrator, who writes to HKEY_LOCAL_MACHINE.
+        /// </summary>
+        internal static bool UseLocalMachine()
+        {
+            return new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator);
+        }
+
+        internal static LicenseRsaProvider CreateProvider(string keyXml)
+        {
+            LicenseRsaProvider provider = new LicenseRsaProvider();
+            provider.FromXmlString(keyXml);
+            return provider;
+        }
+
+        /// <summary>
+        /// True when signature is the PKCS#1 SHA-1 signature of data under the provider's public key.
+        /// </summary>
+        internal static bool VerifyData(RSA provider, byte[] data, byte[] signature)
+        {
+            RSACryptoServiceProvider verifier = new RSACryptoServiceProvider();
+            verifier.ImportParameters(provider.ExportParameters(false));
+            return verifier.VerifyData(data, new SHA1CryptoServiceProvider(), signature);
+        }
     }
 }
