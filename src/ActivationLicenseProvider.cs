@@ -219,7 +219,8 @@ namespace Licensing
                     MemoryStream content = new MemoryStream();
                     stream.CopyTo(content);
                     stream.Close();
-                    if (settings.VerifySignature(content.ToArray()) && settings.ParsePayload(content.ToArray()))
+                    byte[] data = content.ToArray();
+                    if (settings.VerifySignature(data) && settings.ParsePayload(data))
                     {
                         return StartLocks(settings, type, instance);
                     }
