@@ -297,10 +297,13 @@ namespace Licensing
                 licenseData = new LicenseData();
                 try
                 {
-                    path = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + StringTable.LookupKey03 + LicenseFilePath;
                     if (i == 0)
                     {
                         path = Path.Combine(Path.GetDirectoryName(global::StringTable.StringDecoder.GetLocation(assembly)), LicenseFilePath);
+                    }
+                    else
+                    {
+                        path = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + StringTable.LookupKey03 + LicenseFilePath;
                     }
                     if (File.Exists(path) && licenseData.TryDecryptLicense(Encoding.Unicode.GetString(File.ReadAllBytes(path)), KeyData, InitVector))
                     {
