@@ -61,13 +61,13 @@ namespace Licensing
             internal static string LookupKey34=global::StringTable.StringDecoder.Decode(42346);
         }
         /// <summary>
-        /// Each session wrapper casts to g.IHostSession; any other object throws
+        /// Each session wrapper casts to IHostSession; any other object throws
         /// InvalidCastException.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void ApplyRecord(object session, RecordData record){((g.IHostSession)session).Gcg86RQD7(record);}
+        internal static void ApplyRecord(object session, RecordData record){((IHostSession)session).ApplyRecord(record);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void ReplaceRecord(object session, RecordData record){((g.IHostSession)session).xnIycx5rq(record);}
+        internal static void ReplaceRecord(object session, RecordData record){((IHostSession)session).ReplaceRecord(record);}
         /// <summary>
         /// The indexer adds or replaces. AddSortedItem instead throws on a duplicate key.
         /// </summary>
@@ -138,7 +138,7 @@ namespace Licensing
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int GetListCount(object list){return ((ArrayList)list).Count;}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetPrimaryValue(){return HostContext.Current();}
+        internal static object GetHostSession(){return HostContext.Current();}
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetBaseDirectory(object domain){return ((AppDomain)domain).BaseDirectory;}
         /// <summary>
@@ -180,71 +180,71 @@ namespace Licensing
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static DateTime GetNow(){return DateTime.Now;}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static HostInfo GetHostInfo(object session){return ((g.IHostSession)session).mpHHxeFBT();}
+        internal static HostInfo GetHostInfo(object session){return ((IHostSession)session).GetHostInfo();}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static RecordData GetHostPayload(object session){return ((g.IHostSession)session).ZySNqbEhI();}
+        internal static RecordData GetHostPayload(object session){return ((IHostSession)session).GetHostPayload();}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostFlagA(object session, bool value){((g.IHostSession)session).XDTNusUJmo(value);}
+        internal static void SetHostFlagA(object session, bool value){((IHostSession)session).SetHostFlagA(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostFlagB(object session, bool value){((g.IHostSession)session).JEX9Qwnxp(value);}
+        internal static void SetHostFlagB(object session, bool value){((IHostSession)session).SetHostFlagB(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostCountA(object session, int value){((g.IHostSession)session).gbnJs8lfl(value);}
+        internal static void SetHostCountA(object session, int value){((IHostSession)session).SetHostCountA(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostCountB(object session, int value){((g.IHostSession)session).XSuvL62mM(value);}
+        internal static void SetHostCountB(object session, int value){((IHostSession)session).SetHostCountB(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostEnabledA(object session, bool value){((g.IHostSession)session).RbXmeCVXB(value);}
+        internal static void SetHostEnabledA(object session, bool value){((IHostSession)session).SetHostEnabledA(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostTime(object session, DateTime value){((g.IHostSession)session).ev2itTR6Z(value);}
+        internal static void SetHostTime(object session, DateTime value){((IHostSession)session).SetHostTime(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostStateA(object session, bool value){((g.IHostSession)session).ln(value);}
+        internal static void SetHostStateA(object session, bool value){((IHostSession)session).SetHostStateA(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostIndex(object session, int value){((g.IHostSession)session).aGWrAmStN(value);}
+        internal static void SetHostIndex(object session, int value){((IHostSession)session).SetHostIndex(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostOffset(object session, int value){((g.IHostSession)session).ufqDv9LlY(value);}
+        internal static void SetHostOffset(object session, int value){((IHostSession)session).SetHostOffset(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostEnabledB(object session, bool value){((g.IHostSession)session).F2wc1Xf5K(value);}
+        internal static void SetHostEnabledB(object session, bool value){((IHostSession)session).SetHostEnabledB(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostLevel(object session, int value){((g.IHostSession)session).lq(value);}
+        internal static void SetHostLevel(object session, int value){((IHostSession)session).SetHostLevel(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostBlock(object session, int value){((g.IHostSession)session).L0HVOuH9B(value);}
+        internal static void SetHostBlock(object session, int value){((IHostSession)session).SetHostBlock(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostActive(object session, bool value){((g.IHostSession)session).lr(value);}
+        internal static void SetHostActive(object session, bool value){((IHostSession)session).SetHostActive(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostSize(object session, int value){((g.IHostSession)session).GeYSUMeRX(value);}
+        internal static void SetHostSize(object session, int value){((IHostSession)session).SetHostSize(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostVisible(object session, bool value){((g.IHostSession)session).Hn2pGVim3(value);}
+        internal static void SetHostVisible(object session, bool value){((IHostSession)session).SetHostVisible(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostPosition(object session, int value){((g.IHostSession)session).sYEqi0A8u(value);}
+        internal static void SetHostPosition(object session, int value){((IHostSession)session).SetHostPosition(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetHostText(object session){return ((g.IHostSession)session).busNQf8FDo();}
+        internal static object GetHostText(object session){return ((IHostSession)session).GetHostText();}
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void ClearSortedList(object list){((SortedList)list).Clear();}
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void AddSortedItem(object list, object key, object value){((SortedList)list).Add(key, value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostFlagC(object session, bool value){((g.IHostSession)session).qE5QmZQZj(value);}
+        internal static void SetHostFlagC(object session, bool value){((IHostSession)session).SetHostFlagC(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostName(object session, object value){((g.IHostSession)session).hhfFXv8B3((string)value);}
+        internal static void SetHostName(object session, object value){((IHostSession)session).SetHostName((string)value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostTitle(object session, object value){((g.IHostSession)session).wnvNZaVlrG((string)value);}
+        internal static void SetHostTitle(object session, object value){((IHostSession)session).SetHostTitle((string)value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostFlagD(object session, bool value){((g.IHostSession)session).lu(value);}
+        internal static void SetHostFlagD(object session, bool value){((IHostSession)session).SetHostFlagD(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostFlagE(object session, bool value){((g.IHostSession)session).KhNNU7xXOx(value);}
+        internal static void SetHostFlagE(object session, bool value){((IHostSession)session).SetHostFlagE(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostFlagF(object session, bool value){((g.IHostSession)session).VRpNtOm2K8(value);}
+        internal static void SetHostFlagF(object session, bool value){((IHostSession)session).SetHostFlagF(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostFlagG(object session, bool value){((g.IHostSession)session).MFvN3ZwFnU(value);}
+        internal static void SetHostFlagG(object session, bool value){((IHostSession)session).SetHostFlagG(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostFlagH(object session, bool value){((g.IHostSession)session).trGNT2xN62(value);}
+        internal static void SetHostFlagH(object session, bool value){((IHostSession)session).SetHostFlagH(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostFlagI(object session, bool value){((g.IHostSession)session).rOeNdK0IeK(value);}
+        internal static void SetHostFlagI(object session, bool value){((IHostSession)session).SetHostFlagI(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostFlagJ(object session, bool value){((g.IHostSession)session).DSWNI9mpVB(value);}
+        internal static void SetHostFlagJ(object session, bool value){((IHostSession)session).SetHostFlagJ(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostMode(object session, int value){((g.IHostSession)session).GytNjwQ7Dr(value);}
+        internal static void SetHostMode(object session, int value){((IHostSession)session).SetHostMode(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void SetHostFlagK(object session, bool value){((g.IHostSession)session).Zh0Nn4r7Mm(value);}
+        internal static void SetHostFlagK(object session, bool value){((IHostSession)session).SetHostFlagK(value);}
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetProcessName(object process){return ((Process)process).ProcessName;}
         /// <summary>

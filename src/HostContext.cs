@@ -1,51 +1,48 @@
 using System;
 using System.Windows.Forms;
 
-namespace g
+namespace Licensing
 {
 	/// <summary>
 	/// The licensed program's session, as the wrappers of ActivationLicenseProvider call it.
 	/// </summary>
 	internal interface IHostSession
 	{
-		void Gcg86RQD7(Licensing.RecordData record);
-		void xnIycx5rq(Licensing.RecordData record);
-		Licensing.HostInfo mpHHxeFBT();
-		Licensing.RecordData ZySNqbEhI();
-		void XDTNusUJmo(bool value);
-		void JEX9Qwnxp(bool value);
-		void gbnJs8lfl(int value);
-		void XSuvL62mM(int value);
-		void RbXmeCVXB(bool value);
-		void ev2itTR6Z(DateTime value);
-		void ln(bool value);
-		void aGWrAmStN(int value);
-		void ufqDv9LlY(int value);
-		void F2wc1Xf5K(bool value);
-		void lq(int value);
-		void L0HVOuH9B(int value);
-		void lr(bool value);
-		void GeYSUMeRX(int value);
-		void Hn2pGVim3(bool value);
-		void sYEqi0A8u(int value);
-		string busNQf8FDo();
-		void qE5QmZQZj(bool value);
-		void hhfFXv8B3(string value);
-		void wnvNZaVlrG(string value);
-		void lu(bool value);
-		void KhNNU7xXOx(bool value);
-		void VRpNtOm2K8(bool value);
-		void MFvN3ZwFnU(bool value);
-		void trGNT2xN62(bool value);
-		void rOeNdK0IeK(bool value);
-		void DSWNI9mpVB(bool value);
-		void GytNjwQ7Dr(int value);
-		void Zh0Nn4r7Mm(bool value);
+		void ApplyRecord(RecordData record);
+		void ReplaceRecord(RecordData record);
+		HostInfo GetHostInfo();
+		RecordData GetHostPayload();
+		void SetHostFlagA(bool value);
+		void SetHostFlagB(bool value);
+		void SetHostCountA(int value);
+		void SetHostCountB(int value);
+		void SetHostEnabledA(bool value);
+		void SetHostTime(DateTime value);
+		void SetHostStateA(bool value);
+		void SetHostIndex(int value);
+		void SetHostOffset(int value);
+		void SetHostEnabledB(bool value);
+		void SetHostLevel(int value);
+		void SetHostBlock(int value);
+		void SetHostActive(bool value);
+		void SetHostSize(int value);
+		void SetHostVisible(bool value);
+		void SetHostPosition(int value);
+		string GetHostText();
+		void SetHostFlagC(bool value);
+		void SetHostName(string value);
+		void SetHostTitle(string value);
+		void SetHostFlagD(bool value);
+		void SetHostFlagE(bool value);
+		void SetHostFlagF(bool value);
+		void SetHostFlagG(bool value);
+		void SetHostFlagH(bool value);
+		void SetHostFlagI(bool value);
+		void SetHostFlagJ(bool value);
+		void SetHostMode(int value);
+		void SetHostFlagK(bool value);
 	}
-}
 
-namespace Licensing
-{
 	/// <summary>
 	/// The state of the licensed program: Expired once an evaluation lock has run out.
 	/// </summary>
@@ -67,7 +64,7 @@ namespace Licensing
 	/// <summary>
 	/// The licence state of the running program, one instance for the process.
 	/// </summary>
-	internal class HostContext : g.IHostSession
+	internal class HostContext : IHostSession
 	{
 		private static HostContext current = new HostContext();
 
@@ -97,7 +94,7 @@ namespace Licensing
 			recordData = value;
 		}
 
-		internal HostInfo GetHostInfo()
+		public HostInfo GetHostInfo()
 		{
 			if (ActivationLicenseProvider.GetEntryAssembly() == null)
 				return HostInfo.Embedded;
@@ -136,167 +133,162 @@ namespace Licensing
 			runCount = value;
 		}
 
-		public void Gcg86RQD7(RecordData record)
+		public void ApplyRecord(RecordData record)
 		{
 			SetRecordData(record);
 		}
 
-		public void xnIycx5rq(RecordData record)
+		public void ReplaceRecord(RecordData record)
 		{
 			SetRecordData(record);
 		}
 
-		public HostInfo mpHHxeFBT()
-		{
-			return GetHostInfo();
-		}
-
-		public RecordData ZySNqbEhI()
+		public RecordData GetHostPayload()
 		{
 			return recordData;
 		}
 
-		public void XDTNusUJmo(bool value)
+		public void SetHostFlagA(bool value)
 		{
 			flagA = value;
 		}
 
-		public void JEX9Qwnxp(bool value)
+		public void SetHostFlagB(bool value)
 		{
 			flagB = value;
 		}
 
-		public void gbnJs8lfl(int value)
+		public void SetHostCountA(int value)
 		{
 			countA = value;
 		}
 
-		public void XSuvL62mM(int value)
+		public void SetHostCountB(int value)
 		{
 			countB = value;
 		}
 
-		public void RbXmeCVXB(bool value)
+		public void SetHostEnabledA(bool value)
 		{
 			enabledA = value;
 		}
 
-		public void ev2itTR6Z(DateTime value)
+		public void SetHostTime(DateTime value)
 		{
 			time = value;
 		}
 
-		public void ln(bool value)
+		public void SetHostStateA(bool value)
 		{
 			stateA = value;
 		}
 
-		public void aGWrAmStN(int value)
+		public void SetHostIndex(int value)
 		{
 			index = value;
 		}
 
-		public void ufqDv9LlY(int value)
+		public void SetHostOffset(int value)
 		{
 			offset = value;
 		}
 
-		public void F2wc1Xf5K(bool value)
+		public void SetHostEnabledB(bool value)
 		{
 			enabledB = value;
 		}
 
-		public void lq(int value)
+		public void SetHostLevel(int value)
 		{
 			level = value;
 		}
 
-		public void L0HVOuH9B(int value)
+		public void SetHostBlock(int value)
 		{
 			block = value;
 		}
 
-		public void lr(bool value)
+		public void SetHostActive(bool value)
 		{
 			active = value;
 		}
 
-		public void GeYSUMeRX(int value)
+		public void SetHostSize(int value)
 		{
 			size = value;
 		}
 
-		public void Hn2pGVim3(bool value)
+		public void SetHostVisible(bool value)
 		{
 			visible = value;
 		}
 
-		public void sYEqi0A8u(int value)
+		public void SetHostPosition(int value)
 		{
 			position = value;
 		}
 
-		public string busNQf8FDo()
+		public string GetHostText()
 		{
 			return name;
 		}
 
-		public void qE5QmZQZj(bool value)
+		public void SetHostFlagC(bool value)
 		{
 			flagC = value;
 		}
 
-		public void hhfFXv8B3(string value)
+		public void SetHostName(string value)
 		{
 			name = value;
 		}
 
-		public void wnvNZaVlrG(string value)
+		public void SetHostTitle(string value)
 		{
 			title = value;
 		}
 
-		public void lu(bool value)
+		public void SetHostFlagD(bool value)
 		{
 			flagD = value;
 		}
 
-		public void KhNNU7xXOx(bool value)
+		public void SetHostFlagE(bool value)
 		{
 			flagE = value;
 		}
 
-		public void VRpNtOm2K8(bool value)
+		public void SetHostFlagF(bool value)
 		{
 			flagF = value;
 		}
 
-		public void MFvN3ZwFnU(bool value)
+		public void SetHostFlagG(bool value)
 		{
 			flagG = value;
 		}
 
-		public void trGNT2xN62(bool value)
+		public void SetHostFlagH(bool value)
 		{
 			flagH = value;
 		}
 
-		public void rOeNdK0IeK(bool value)
+		public void SetHostFlagI(bool value)
 		{
 			flagI = value;
 		}
 
-		public void DSWNI9mpVB(bool value)
+		public void SetHostFlagJ(bool value)
 		{
 			flagJ = value;
 		}
 
-		public void GytNjwQ7Dr(int value)
+		public void SetHostMode(int value)
 		{
 			mode = value;
 		}
 
-		public void Zh0Nn4r7Mm(bool value)
+		public void SetHostFlagK(bool value)
 		{
 			flagK = value;
 		}

@@ -101,7 +101,7 @@ namespace Tests
 			string written = Encoding.Unicode.GetString(File.ReadAllBytes(besideFile));
 			Assert.NotEqual(seed, written);
 			Assert.True(new ActivationLicenseProvider.LicenseData().TryDecryptLicense(written, ActivationLicenseProvider.KeyData, ActivationLicenseProvider.InitVector));
-			Assert.Equal(RecordData.Valid, ActivationLicenseProvider.GetHostPayload(ActivationLicenseProvider.GetPrimaryValue()));
+			Assert.Equal(RecordData.Valid, ActivationLicenseProvider.GetHostPayload(ActivationLicenseProvider.GetHostSession()));
 		}
 
 		[Fact]
@@ -198,11 +198,11 @@ namespace Tests
 		/// </summary>
 		private static bool Expires()
 		{
-			for (int i = 0; i < 200 && ActivationLicenseProvider.GetHostPayload(ActivationLicenseProvider.GetPrimaryValue()) != RecordData.Expired; i++)
+			for (int i = 0; i < 200 && ActivationLicenseProvider.GetHostPayload(ActivationLicenseProvider.GetHostSession()) != RecordData.Expired; i++)
 			{
 				Thread.Sleep(50);
 			}
-			return ActivationLicenseProvider.GetHostPayload(ActivationLicenseProvider.GetPrimaryValue()) == RecordData.Expired;
+			return ActivationLicenseProvider.GetHostPayload(ActivationLicenseProvider.GetHostSession()) == RecordData.Expired;
 		}
 
 		private static string Seed(string path, string record)
