@@ -14,16 +14,16 @@ namespace Licensing
     internal partial class ActivationLicenseProvider : System.ComponentModel.LicenseProvider
     {
         [DllImport("user32.dll", EntryPoint = "EnableWindow")]
-        internal static extern bool EnableWindow(IntPtr p0, bool p1);
+        internal static extern bool EnableWindow(IntPtr windowHandle, bool enable);
 
         /// <summary>
-        /// p2 is the buffer size in characters, so the StringBuilder capacity must be at least p2.
+        /// size is the buffer size in characters, so the StringBuilder capacity must be at least size.
         /// </summary>
         [DllImport("kernel32.dll", EntryPoint = "GetModuleFileName", CharSet = CharSet.Auto)]
-        internal static extern int GetModuleFileName(ModuleHandle p0, System.Text.StringBuilder p1, int p2);
+        internal static extern int GetModuleFileName(ModuleHandle module, System.Text.StringBuilder fileName, int size);
 
         [DllImport("kernel32.dll", EntryPoint = "TerminateProcess", CharSet = CharSet.Auto, SetLastError = true)]
-        internal static extern bool TerminateProcess(IntPtr p0, int p1);
+        internal static extern bool TerminateProcess(IntPtr process, int exitCode);
 
         /// <summary>
         /// Returns the pseudo-handle of the current process, which needs no CloseHandle.
@@ -33,28 +33,28 @@ namespace Licensing
 
         [DllImport("kernel32", EntryPoint = "GetFileSize", SetLastError = true)]
         private static extern uint GetFileSize(
-            uint p0,
-            IntPtr p1
+            uint file,
+            IntPtr fileSizeHigh
         );
 
         [DllImport("kernel32", EntryPoint = "ReadFile", SetLastError = true)]
         private static extern uint ReadFile(
-            uint p0,
-            byte[] p1,
-            uint p2,
-            ref uint p3,
-            IntPtr p4
+            uint file,
+            byte[] buffer,
+            uint bytesToRead,
+            ref uint bytesRead,
+            IntPtr overlapped
         );
 
         [DllImport("kernel32", EntryPoint = "CreateFile", SetLastError = true)]
         private static extern uint CreateFile(
-            string p0,
-            uint p1,
-            uint p2,
-            IntPtr p3,
-            uint p4,
-            uint p5,
-            IntPtr p6
+            string fileName,
+            uint desiredAccess,
+            uint shareMode,
+            IntPtr securityAttributes,
+            uint creationDisposition,
+            uint flagsAndAttributes,
+            IntPtr templateFile
         );
 
         /// <summary>
@@ -63,31 +63,31 @@ namespace Licensing
         /// </summary>
         [DllImport("Kernel32.dll", EntryPoint = "CreateFile")]
         private static extern IntPtr CreateFile(
-            string p0,
-            uint p1,
-            int p2,
-            IntPtr p3,
-            int p4,
-            int p5,
-            IntPtr p6
+            string fileName,
+            uint desiredAccess,
+            int shareMode,
+            IntPtr securityAttributes,
+            int creationDisposition,
+            int flagsAndAttributes,
+            IntPtr templateFile
         );
 
         [DllImport("kernel32.dll", EntryPoint = "WriteFile", SetLastError = true)]
         private static extern bool WriteFile(
-            uint p0,
-            byte[] p1,
-            uint p2,
-            ref uint p3,
-            IntPtr p4
+            uint file,
+            byte[] buffer,
+            uint bytesToWrite,
+            ref uint bytesWritten,
+            IntPtr overlapped
         );
 
         [DllImport("kernel32.dll", EntryPoint = "CloseHandle", SetLastError = true)]
-        private static extern bool CloseHandle(uint p0);
+        private static extern bool CloseHandle(uint handle);
 
         [DllImport("iphlpapi.dll", EntryPoint = "GetAdaptersInfo", CharSet = CharSet.Ansi)]
         internal static extern int GetAdaptersInfo(
-            IntPtr p0,
-            ref long p1
+            IntPtr adapterInfo,
+            ref long size
         );
 
         /// <summary>
