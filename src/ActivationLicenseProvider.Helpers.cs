@@ -270,12 +270,12 @@ namespace Licensing
         internal static bool AlwaysTrue(){return true;}
         internal static bool AlwaysFalse(){return false;}
         /// <summary>
-        /// Set the mode before CreateEncryptor2, because the transform captures it when created.
+        /// Set the mode before CreateEncryptor, because the transform captures it when created.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void SetCipherMode(object algorithm, CipherMode mode){((SymmetricAlgorithm)algorithm).Mode=mode;}
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object CreateEncryptor2(object algorithm, object key, object iv){return ((SymmetricAlgorithm)algorithm).CreateEncryptor((byte[])key, (byte[])iv);}
+        internal static object CreateEncryptor(object algorithm, object key, object iv){return ((SymmetricAlgorithm)algorithm).CreateEncryptor((byte[])key, (byte[])iv);}
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetUnicodeEncoding(){return Encoding.Unicode;}
         /// <summary>

@@ -682,7 +682,7 @@ namespace Licensing
 
 			private static byte[] privateKeyBlob;
 
-			private int keySizeBits;
+			private int keySizeBytes;
 
 			private KeyPart Modulus;
 
@@ -702,12 +702,12 @@ namespace Licensing
 
 			public LicenseRsaProvider()
 			{
-				keySizeBits = 256;
+				keySizeBytes = 256;
 			}
 
 			public LicenseRsaProvider(int keySize)
 			{
-				keySizeBits = keySize / 8;
+				keySizeBytes = keySize / 8;
 			}
 
 			public override void ImportParameters(RSAParameters parameters)
